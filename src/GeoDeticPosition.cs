@@ -174,7 +174,7 @@ namespace LanlaZo
             N = dEllipRadius / (Math.Pow(1.0 - (dE * dE) * (Math.Sin(LatitudeRadians) * Math.Sin(LatitudeRadians)), 0.5));
 
             A4 = Math.Tan(LatitudeRadians) * Math.Tan(LatitudeRadians);
-            A6 = (dE * Math.Pow(Math.Cos(LatitudeRadians), 2.0));
+            A6 = (A2 * Math.Pow(Math.Cos(LatitudeRadians), 2.0));
 
             M2 = dEllipRadius * (1 - (dE * dE)) / (double)Math.Pow(1.0 - ((dE * dE) * Math.Sin(LatitudeRadians) * Math.Sin(LatitudeRadians)), 1.5);
           
@@ -205,13 +205,14 @@ namespace LanlaZo
             N = dEllipRadius / (Math.Pow(1.0 - (dE * dE) * (Math.Sin(LatitudeRadians) * Math.Sin(LatitudeRadians)), 0.5));
 
             A4 = Math.Tan(LatitudeRadians) * Math.Tan(LatitudeRadians);
-            A6 = (dE * Math.Pow(Math.Cos(LatitudeRadians), 2.0));
+            A6 = (A2 * Math.Pow(Math.Cos(LatitudeRadians), 2.0));
             M2 = dEllipRadius * (1 - (dE * dE)) / (double)Math.Pow(1.0 - ((dE * dE) * Math.Sin(LatitudeRadians) * Math.Sin(LatitudeRadians)), 1.5);            
           
             Psi2 = Psi / (N * K0);
 
             dLatitude = 180.0 / Math.PI * (LatitudeRadians - (N * Math.Tan(LatitudeRadians) / M2) * ((Psi2 * Psi2 / 2.0) - (5.0 + (3.0 * A4) + (10.0 * A6) + (4.0 * A6 * A6) - (9.0 * A2)) * Math.Pow(Psi2, 4.0) / 24.0 + (61.0 + (90.0 * A4) + (298.0 * A6) + (45.0 * A4 * A4) - (252 * A2) - (3.0 * A6 * A6)) * Math.Pow(Psi2, 6.0) / 720.0));
 
+            dCentralMeridian = ((utmZone - 30) * 6.0) - 3.0;
             dLon0 = (Math.PI / 180.0) * (((utmZone - 30) * 6.0) - 3.0);
             dLongitude = 180.0 / Math.PI * (dLon0 + (Psi2 - ((1.0 + 2.0 * A4 + A6) * Math.Pow(Psi2, 3.0) / 6.0) + ((5.0 - (2.0 * A6) + (28.0 * A4) - (3.0 * A6 * A6) + (8.0 * A2) + (24.0 * A4 * A4)) * Math.Pow(Psi2, 5.0) / 120.0)) / Math.Cos(LatitudeRadians));
         }
@@ -231,8 +232,8 @@ namespace LanlaZo
             double range = Math.Sqrt(xDistanceToNewOffset * xDistanceToNewOffset + yDistanceToNewOffset * yDistanceToNewOffset);
             double theta = (Math.PI * vesselTrueHeading) / 180.0;
 
-            double Y1 = Math.Sin(theta + angle + localGridConvergence) * range;
-            double X1 = Math.Cos(theta + angle + localGridConvergence) * range;
+            double Y1 = Math.Sin(theta + angle - localGridConvergence) * range;
+            double X1 = Math.Cos(theta + angle - localGridConvergence) * range;
 
             CalculateLatitudeLongitude(dEasting + Y1, dNorthing + X1, out offsetLatitude, out offsetLongitude);
         }
@@ -251,8 +252,8 @@ namespace LanlaZo
             double range = rangeToTarget;
             double theta = (Math.PI * vesselTrueHeading) / 180.0;
 
-            double Y1 = Math.Sin(theta + angle + localGridConvergence) * range;
-            double X1 = Math.Cos(theta + angle + localGridConvergence) * range;
+            double Y1 = Math.Sin(theta + angle - localGridConvergence) * range;
+            double X1 = Math.Cos(theta + angle - localGridConvergence) * range;
 
             CalculateLatitudeLongitude(dEasting + Y1, dNorthing + X1, out offsetLatitude, out offsetLongitude);
         }
