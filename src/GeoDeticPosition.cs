@@ -135,12 +135,12 @@ namespace LanlaZo
             Psi = (rLongitude - dLon0) * Math.Cos(rLatitude);
             Psi3 = Math.Pow(Psi, 3.0);
 
-            double Temp1 = (1.0 - A4 + A6) * Psi3 / (6.0 + ((5.0 - 18.0 * A4 + A4 * A4 + 72.0 * A6 - 58.0 * A2) * Math.Pow(Psi, 5.0)) / 120.0);
+            double Temp1 = (1.0 - A4 + A6) * Psi3 / 6.0 + ((5.0 - 18.0 * A4 + A4 * A4 + 72.0 * A6 - 58.0 * A2) * Math.Pow(Psi, 5.0)) / 120.0;
             X = K0 * N * (Psi + Temp1);
             
             U = dEllipRadius * ((1 - ((dE * dE) / 4.0) - (3.0 * Math.Pow(dE, 4) / 64.0) - (5 * Math.Pow(dE, 6) / 256)) * rLatitude - (3.0 * (dE * dE) / 8.0 + (3.0 * Math.Pow(dE, 4) / 32.0) + (45.0 * Math.Pow(dE, 6) / 1024.0)) * Math.Sin(2.0 * rLatitude) + (15.0 * Math.Pow(dE, 4.0) / 256.0 + 45.0 * Math.Pow(dE, 6.0) / 1024.0) * Math.Sin(4.0 * rLatitude) - (35.0 * Math.Pow(dE, 6) / 3072.0) * Math.Sin(6.0 * rLatitude));
 
-            double Temp2 = (5.0 - A4 + 9.0 * A6 + 4.0 * A6 * A6) * Math.Pow(Psi, 4) / (24.0 + ((61.0 - 58.0 * A4 + A4 * A4 + 600.0 * A6 - 330.0 * A2) * Math.Pow(Psi, 6.0)) / 720.0);
+            double Temp2 = (5.0 - A4 + 9.0 * A6 + 4.0 * A6 * A6) * Math.Pow(Psi, 4) / 24.0 + ((61.0 - 58.0 * A4 + A4 * A4 + 600.0 * A6 - 330.0 * A2) * Math.Pow(Psi, 6.0)) / 720.0;
             Y = K0 * (U + N * Math.Tan(rLatitude) * (Psi * Psi / 2.0 + Temp2));
             
             Eta = X;
@@ -159,7 +159,7 @@ namespace LanlaZo
             
             K0 = 0.9996;
 
-            Eta = northing ;
+            Eta = dLatitude < 0 ? northing - 10000000.0 : northing;     // remove false northing south of the equator
             Psi = easting - 500000;          // remove false easting
 
             double temp1 = (1.0 - Math.Sqrt(1.0 - (dE * dE))) / (1.0 + Math.Sqrt(1.0 - (dE * dE)));
@@ -180,7 +180,7 @@ namespace LanlaZo
           
             Psi2 = Psi / (N * K0);
 
-            latitude = 180.0 / Math.PI * (LatitudeRadians - (N * Math.Tan(LatitudeRadians) / M2) * ((Psi2 * Psi2 / 2.0) - (5.0 + (3.0 * A4) + (10.0 * A6) + (4.0 * A6 * A6) - (9.0 * A2)) * Math.Pow(Psi2, 4.0) / 24.0 + (61.0 + (90.0 * A4) + (298.0 * A6) + (45.0 * A4 * A4) - (252 * A2) - (3.0 * A6 * A6)) * Math.Pow(Psi2, 6.0) / 720.0));
+            latitude = 180.0 / Math.PI * (LatitudeRadians - (N * Math.Tan(LatitudeRadians) / M2) * ((Psi2 * Psi2 / 2.0) - (5.0 + (3.0 * A4) + (10.0 * A6) - (4.0 * A6 * A6) - (9.0 * A2)) * Math.Pow(Psi2, 4.0) / 24.0 + (61.0 + (90.0 * A4) + (298.0 * A6) + (45.0 * A4 * A4) - (252 * A2) - (3.0 * A6 * A6)) * Math.Pow(Psi2, 6.0) / 720.0));
 
             dLon0 = (Math.PI / 180.0) * (((utmZone - 30) * 6.0) - 3.0);
             longitude = 180.0 / Math.PI * (dLon0 + (Psi2 - ((1.0 + 2.0 * A4 + A6) * Math.Pow(Psi2, 3.0) / 6.0) + ((5.0 - (2.0 * A6) + (28.0 * A4) - (3.0 * A6 * A6) + (8.0 * A2) + (24.0 * A4 * A4)) * Math.Pow(Psi2, 5.0) / 120.0)) / Math.Cos(LatitudeRadians));
@@ -210,7 +210,7 @@ namespace LanlaZo
           
             Psi2 = Psi / (N * K0);
 
-            dLatitude = 180.0 / Math.PI * (LatitudeRadians - (N * Math.Tan(LatitudeRadians) / M2) * ((Psi2 * Psi2 / 2.0) - (5.0 + (3.0 * A4) + (10.0 * A6) + (4.0 * A6 * A6) - (9.0 * A2)) * Math.Pow(Psi2, 4.0) / 24.0 + (61.0 + (90.0 * A4) + (298.0 * A6) + (45.0 * A4 * A4) - (252 * A2) - (3.0 * A6 * A6)) * Math.Pow(Psi2, 6.0) / 720.0));
+            dLatitude = 180.0 / Math.PI * (LatitudeRadians - (N * Math.Tan(LatitudeRadians) / M2) * ((Psi2 * Psi2 / 2.0) - (5.0 + (3.0 * A4) + (10.0 * A6) - (4.0 * A6 * A6) - (9.0 * A2)) * Math.Pow(Psi2, 4.0) / 24.0 + (61.0 + (90.0 * A4) + (298.0 * A6) + (45.0 * A4 * A4) - (252 * A2) - (3.0 * A6 * A6)) * Math.Pow(Psi2, 6.0) / 720.0));
 
             dCentralMeridian = ((utmZone - 30) * 6.0) - 3.0;
             dLon0 = (Math.PI / 180.0) * (((utmZone - 30) * 6.0) - 3.0);

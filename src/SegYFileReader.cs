@@ -388,7 +388,7 @@ namespace LanlaZo
 
 		/// <summary>
 		/// Decodes the format code in both byte orders and keeps the one that gives a valid code
-		/// from 1 to 4.
+		/// from 1 to 5 or 8.
 		/// </summary>
 		public void ReadFileHeader(byte[] buf)
 		{
@@ -405,18 +405,22 @@ namespace LanlaZo
 
 			SwapSignedShort(thisFileHeader.SegyVersion);
 
-			// The swapped reading is tried first; only when it falls outside 1 to 4 is the
+			// The swapped reading is tried first; only when it falls outside 1 to 5 and 8 is the
 			// unswapped value used.
-			if (Format > 0 && Format <= 4)
+			if ((Format > 0 && Format <= 5) || Format == 8)
 			{
 				bSwapBytes = true;
-				if (Format == 1 || Format == 2 || Format == 4)
+				if (Format == 1 || Format == 2 || Format == 4 || Format == 5)
 				{
 					bytesPerSample = 4;
 				}
 				if (Format == 3)
 				{
 					bytesPerSample = 2;
+				}
+				if (Format == 8)
+				{
+					bytesPerSample = 1;
 				}
 			}
 			else
@@ -426,13 +430,17 @@ namespace LanlaZo
 				bSwapBytes = false;
 				TempVersion = thisFileHeader.Format;
 				Format = TempVersion;
-				if (Format == 1 || Format == 2 || Format == 4)
+				if (Format == 1 || Format == 2 || Format == 4 || Format == 5)
 				{
 					bytesPerSample = 4;
 				}
 				if (Format == 3)
 				{
 					bytesPerSample = 2;
+				}
+				if (Format == 8)
+				{
+					bytesPerSample = 1;
 				}
 			}
 

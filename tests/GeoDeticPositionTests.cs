@@ -52,5 +52,14 @@ namespace LanlaZo.Tests
 			Assert.Equal(45.4999993, latitude, 1e-5);
 			Assert.Equal(-122.4872054, longitude, 1e-5);
 		}
+
+		[Fact]
+		public void AnOffsetSouthOfTheEquatorStaysSouth()
+		{
+			double longitude, latitude;
+			new GeoDeticPosition(-33.3, -121.1).CalculateOffsetPositionXY(0, 0, 1000, out longitude, out latitude);
+			Assert.Equal(-33.2909837, latitude, 1e-5);
+			Assert.Equal(-121.1, longitude, 1e-5);
+		}
 	}
 }

@@ -80,6 +80,16 @@ namespace LanlaZo.Tests
 			Assert.False(reader.ByteOrderSwapped());
 			Assert.Equal(2, reader.GetBytesPerSample());
 			reader.CloseFile();
+
+			// IEEE float and one-byte samples in a big-endian file.
+			reader = new SegYFileReader(WriteSegY(true, 5, 1000, 8), false, null, false);
+			Assert.True(reader.ByteOrderSwapped());
+			Assert.Equal(4, reader.GetBytesPerSample());
+			reader.CloseFile();
+			reader = new SegYFileReader(WriteSegY(true, 8, 1000, 8), false, null, false);
+			Assert.True(reader.ByteOrderSwapped());
+			Assert.Equal(1, reader.GetBytesPerSample());
+			reader.CloseFile();
 		}
 
 		[Fact]
