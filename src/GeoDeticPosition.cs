@@ -91,8 +91,8 @@ namespace LanlaZo
             dEllipRadius = 6378137;                                    // m
             dRecipFlat = 298.257223563;
             dFlat = 1 / dRecipFlat;
-            double dRadSquared = dEllipRadius - dEllipRadius * dFlat;
-            dE = Math.Sqrt(((dEllipRadius * dEllipRadius) - (dRadSquared * dRadSquared)) / (dEllipRadius * dEllipRadius));
+            double dPolarRadius = dEllipRadius - dEllipRadius * dFlat;
+            dE = Math.Sqrt(((dEllipRadius * dEllipRadius) - (dPolarRadius * dPolarRadius)) / (dEllipRadius * dEllipRadius));
             
             dScale = 1;                                         // Conformal Cartesian Grids
             dLatScale = 44;
