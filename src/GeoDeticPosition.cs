@@ -105,7 +105,7 @@ namespace LanlaZo
         private void CalculateUTM()
         {
             double U, N, A2, A4, A6, Psi, Psi3, dLon0,
-                 Xi, Eta, X, Y;
+                 X, Y;
             double K0 = 0.9996;
 
             double rLatitude = dLatitude * Math.PI / 180.0;
@@ -142,15 +142,12 @@ namespace LanlaZo
 
             double Temp2 = (5.0 - A4 + 9.0 * A6 + 4.0 * A6 * A6) * Math.Pow(Psi, 4) / 24.0 + ((61.0 - 58.0 * A4 + A4 * A4 + 600.0 * A6 - 330.0 * A2) * Math.Pow(Psi, 6.0)) / 720.0;
             Y = K0 * (U + N * Math.Tan(rLatitude) * (Psi * Psi / 2.0 + Temp2));
-            
-            Eta = X;
-            Xi = Y;
 
-            dEasting = Eta + 500000.0;
-            if (Xi > 0)
-                dNorthing = Xi;
+            dEasting = X + 500000.0;
+            if (Y > 0)
+                dNorthing = Y;
             else
-                dNorthing = Xi + 10000000.0;
+                dNorthing = Y + 10000000.0;
         }
 
         private void CalculateLatitudeLongitude(double easting, double northing, out double latitude, out double longitude)
@@ -176,7 +173,7 @@ namespace LanlaZo
             A4 = Math.Tan(LatitudeRadians) * Math.Tan(LatitudeRadians);
             A6 = (A2 * Math.Pow(Math.Cos(LatitudeRadians), 2.0));
 
-            M2 = dEllipRadius * (1 - (dE * dE)) / (double)Math.Pow(1.0 - ((dE * dE) * Math.Sin(LatitudeRadians) * Math.Sin(LatitudeRadians)), 1.5);
+            M2 = dEllipRadius * (1 - (dE * dE)) / Math.Pow(1.0 - ((dE * dE) * Math.Sin(LatitudeRadians) * Math.Sin(LatitudeRadians)), 1.5);
           
             Psi2 = Psi / (N * K0);
 
@@ -191,12 +188,11 @@ namespace LanlaZo
             double LatitudeRadians, A2, N, A4, A6, dLon0, Psi, M2, R2, Temp, Psi2;
             double K0 = 0.9996;
 
-            double Eta = dNorthing ;
             Psi = dEasting - 500000;        // remove false easting
 
             double temp1 = (1.0 - Math.Sqrt(1.0 - (dE * dE))) / (1.0 + Math.Sqrt(1.0 - (dE * dE)));
 
-            R2 = Eta / K0;
+            R2 = dNorthing / K0;
             Temp = R2 / (dEllipRadius * (1.0 - ((dE * dE) / 4.0) - ((3.0 * Math.Pow(dE, 4.0) / 64.0)) - ((5.0 * Math.Pow(dE, 6)) / 256.0)));
 
             LatitudeRadians = Temp + ((3.0 * temp1 / 2.0) - (27.0 * temp1 * temp1 * temp1 / 32.0)) * Math.Sin(2.0 * Temp) + (((21.0 * temp1 * temp1 / 16.0) - (55.0 * Math.Pow(temp1, 4.0) / 32.0)) * Math.Sin(4.0 * Temp)) + (151.0 * Math.Pow(temp1, 3.0) / 96.0) * Math.Sin(6.0 * Temp) + (1097.0 * Math.Pow(temp1, 4) / 512.0) * Math.Sin(8.0 * Temp);
@@ -206,7 +202,7 @@ namespace LanlaZo
 
             A4 = Math.Tan(LatitudeRadians) * Math.Tan(LatitudeRadians);
             A6 = (A2 * Math.Pow(Math.Cos(LatitudeRadians), 2.0));
-            M2 = dEllipRadius * (1 - (dE * dE)) / (double)Math.Pow(1.0 - ((dE * dE) * Math.Sin(LatitudeRadians) * Math.Sin(LatitudeRadians)), 1.5);            
+            M2 = dEllipRadius * (1 - (dE * dE)) / Math.Pow(1.0 - ((dE * dE) * Math.Sin(LatitudeRadians) * Math.Sin(LatitudeRadians)), 1.5);            
           
             Psi2 = Psi / (N * K0);
 
@@ -241,7 +237,7 @@ namespace LanlaZo
         public void CalculateOffsetPositionRB(double vesselTrueHeading, double rangeToTarget,
             double localBearingToTarget, out double offsetLongitude, out double offsetLatitude)
         {
-            double angle = ((double)localBearingToTarget * Math.PI) / 180.0;
+            double angle = (localBearingToTarget * Math.PI) / 180.0;
 
             /*
              In GPS you use the angle to the north pole which would have
@@ -249,11 +245,10 @@ namespace LanlaZo
              */
 
             double localGridConvergence = dGridConvergence * Math.PI / 180.0;
-            double range = rangeToTarget;
             double theta = (Math.PI * vesselTrueHeading) / 180.0;
 
-            double Y1 = Math.Sin(theta + angle - localGridConvergence) * range;
-            double X1 = Math.Cos(theta + angle - localGridConvergence) * range;
+            double Y1 = Math.Sin(theta + angle - localGridConvergence) * rangeToTarget;
+            double X1 = Math.Cos(theta + angle - localGridConvergence) * rangeToTarget;
 
             CalculateLatitudeLongitude(dEasting + Y1, dNorthing + X1, out offsetLatitude, out offsetLongitude);
         }
