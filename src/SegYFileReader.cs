@@ -333,7 +333,7 @@ namespace LanlaZo
 			byte [] fileheader = new byte[3600];
 			// Leaves the stream at offset 3600, the first trace header, which is where the trace
 			// methods expect to start.
-			int result = segyFileStream.Read(fileheader,0,3600);
+			segyFileStream.Read(fileheader,0,3600);
 			thisFileHeader = new fileHeader();
 			ReadFileHeader(fileheader);
 			bFixKnudsen = fixKnudsen;
@@ -356,7 +356,7 @@ namespace LanlaZo
 			segyFileName = fName;
 
 			byte[] fileheader = new byte[3600];
-			int result = segyFileStream.Read(fileheader, 0, 3600);
+			segyFileStream.Read(fileheader, 0, 3600);
 			thisFileHeader = new fileHeader();
 			ReadFileHeader(fileheader);
 		}
@@ -392,7 +392,6 @@ namespace LanlaZo
 		/// </summary>
 		public void ReadFileHeader(byte[] buf)
 		{
-			UInt16 TempVersion;
 			bSwapBytes = true;
 			GCHandle h = GCHandle.Alloc(buf, GCHandleType.Pinned);
 			// The buffer is pinned so its address stays fixed while the bytes are copied into the
@@ -428,8 +427,7 @@ namespace LanlaZo
 				// No range check is made here: the raw value is taken as the format code as it
 				// stands.
 				bSwapBytes = false;
-				TempVersion = thisFileHeader.Format;
-				Format = TempVersion;
+				Format = thisFileHeader.Format;
 				if (Format == 1 || Format == 2 || Format == 4 || Format == 5)
 				{
 					bytesPerSample = 4;
@@ -504,8 +502,8 @@ namespace LanlaZo
 			if (!bSwapBytes)
 			{
 				mySamples = (Int16)TH.Samples;
-				mySampleInterval = (Int16)TH.SampleInterval;
-				mySampleRate = 1.0 / (Double)(mySampleInterval / 1000000.0);
+				mySampleInterval = TH.SampleInterval;
+				mySampleRate = 1.0 / (mySampleInterval / 1000000.0);
 
 				tempSX = TH.SourceX;
 				tempSY = TH.SourceY;
@@ -515,9 +513,9 @@ namespace LanlaZo
 			}
 			else
 			{
-				mySamples = (Int16)SwapSignedShort((Int16)TH.Samples);
-				mySampleInterval = (Int16)SwapSignedShort((Int16)TH.SampleInterval);
-				mySampleRate = 1.0 / (Double)(mySampleInterval / 1000000.0);
+				mySamples = SwapSignedShort((Int16)TH.Samples);
+				mySampleInterval = SwapSignedShort(TH.SampleInterval);
+				mySampleRate = 1.0 / (mySampleInterval / 1000000.0);
 
 				SwapSignedShort(TH.Year);
 				SwapSignedShort(TH.Day);
@@ -802,11 +800,10 @@ namespace LanlaZo
 		/// </summary>
 		private UInt32 SwapUnsignedInt(UInt32 source)
 		{
-			UInt32 uintSource = (UInt32)source;
-			UInt32 swapped = ((uintSource & 0x000000ff) << 24) +
-						   ((uintSource & 0x0000ff00) << 8) +
-						   ((uintSource & 0x00ff0000) >> 8) +
-						   ((uintSource & 0xff000000) >> 24);
+			UInt32 swapped = ((source & 0x000000ff) << 24) +
+						   ((source & 0x0000ff00) << 8) +
+						   ((source & 0x00ff0000) >> 8) +
+						   ((source & 0xff000000) >> 24);
 			return (swapped);
 		}
 		/// <summary>
@@ -827,9 +824,8 @@ namespace LanlaZo
 		/// </summary>
 		private static UInt16 SwapUnsignedShort(UInt16 source)
 		{
-			UInt16 sSource = (UInt16)source;
-			UInt16 swapped = (UInt16)(((sSource & 0x00ff) << 8) +
-							 ((sSource & 0xff00) >> 8));
+			UInt16 swapped = (UInt16)(((source & 0x00ff) << 8) +
+							 ((source & 0xff00) >> 8));
 			return (swapped);
 		}
 		/// <summary>
@@ -838,9 +834,8 @@ namespace LanlaZo
 		/// </summary>
 		private Int16 SwapSignedShort(Int16 source)
 		{
-			Int16 sSource = (Int16)source;
-			Int16 swapped = (Int16)(((sSource & 0x00ff) << 8) +
-							 ((sSource & 0xff00) >> 8));
+			Int16 swapped = (Int16)(((source & 0x00ff) << 8) +
+							 ((source & 0xff00) >> 8));
 			return (swapped);
 		}
 		/// <summary>
